@@ -418,25 +418,6 @@ namespace ChouJiang
 			return decryptedText;
 		}
 
-		public string SafeDecrypt(string ciphertextBase64, string base64Key)
-		{
-			try
-			{
-				return this.Decrypt(ciphertextBase64, base64Key);
-			}
-			catch (InvalidCipherTextException)
-			{
-				// 显式处理密钥错误
-				return null;
-			}
-			catch (Exception ex)
-			{
-				// 其他异常
-				Console.WriteLine("解密异常: " + ex.Message);
-				return null;
-			}
-		}
-
 		private void ParseAndDisplayData(string data)
 		{
 			new List<string>();
@@ -582,14 +563,6 @@ namespace ChouJiang
 					batchStart += batchSize;
 				}
 				this.conn.Close();
-				string path = Path.Combine(Application.StartupPath, "logs", "bin");
-				string directoryName = Path.GetDirectoryName(path);
-				if (!Directory.Exists(directoryName))
-				{
-					Directory.CreateDirectory(directoryName);
-				}
-				string key = File.ReadAllText(path, Encoding.UTF8);
-				this.initiValues(key);
 				string message = "总共【" + (successCount + failCount).ToString() + "】条数据，已经成功导入【" + successCount.ToString() + "】条数据。";
 				if (failCount != 0)
 				{
@@ -599,54 +572,6 @@ namespace ChouJiang
 				return;
 			}
 			MessageBox.Show("当前没有数据！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-		}
-
-		private void initiValues(string key)
-		{
-			string cmdText = "SELECT * FROM choujiang_values" + this.CustomerID + " WHERE choujiang_values_invalid = 1;";
-			try
-			{
-				using (SqlConnection sqlConnection = new SqlConnection(this.DATASOURCE_STR))
-				{
-					sqlConnection.Open();
-					using (SqlCommand sqlCommand = new SqlCommand(cmdText, sqlConnection))
-					{
-						using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
-						{
-							while (sqlDataReader.Read())
-							{
-								string userName;
-								string userPwd;
-								string otherValue;
-								userName = sqlDataReader["choujiang_values_userName"].ToString();
-								userPwd = sqlDataReader["choujiang_values_userPwd"].ToString();
-								otherValue = sqlDataReader["choujiang_values_other"].ToString();
-								userName = SafeDecrypt(userName, key);
-								userPwd = SafeDecrypt(userPwd, key);
-								otherValue = SafeDecrypt(otherValue, key);
-								if (!string.IsNullOrWhiteSpace(userName))
-								{
-									if (!string.IsNullOrWhiteSpace(userPwd))
-									{
-										if (!string.IsNullOrWhiteSpace(otherValue))
-										{
-											string updateSql = "update choujiang_people" + this.CustomerID + " set choujiang_people_planCode='" + EscapeSql(otherValue) + "' where choujiang_people_invalid=1  and choujiang_people_markPlanState='谢谢参与'  and choujiang_people_name='" + EscapeSql(userName) + "' and choujiang_people_contact1='" + EscapeSql(userPwd) + "'";
-											if (!this.tc.exe_sql_bool(this.DATASOURCE_STR, updateSql))
-											{
-												this.tc.write_normemex_class_action_info("initiValues:", "false");
-											}
-										}
-									}
-								}
-							}
-						}
-					}
-				}
-			}
-			catch (Exception ex)
-			{
-				this.tc.write_normemex_class_action_info("initiValues:", ex.ToString());
-			}
 		}
 
 		protected override void Dispose(bool disposing)

@@ -9,7 +9,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Data.SqlClient;
-using JLKCSSD.Authorize;
 using System.Drawing.Drawing2D;
 using NPOI.SS.Formula.Functions;
 using NPOI.HSSF.Record.Chart;
@@ -39,7 +38,6 @@ namespace ChouJiang
         String uiComboBox_stopMusic = "";
         String uiComboBox_bg_music = "";
         string uiSwitch_bg_pic = "";
-        string uiSwitch_neiding = "";
         string uiSwitch_bg_music = "";
         string uiSwitch_bg_music_PlayLooping = "";
         System.Media.SoundPlayer roll_music = new System.Media.SoundPlayer();
@@ -87,24 +85,6 @@ namespace ChouJiang
         int[] ChouJiangRoundPlanNumberArr_b = new int[3000];
         int[] ChouJiangRoundNo1Arr = new int[3000];
 
-        String choujiang_time_saomaS = "";
-        String choujiang_time_saomaE = "";
-
-        String choujiang_time_shouji_yaohaoS = "";
-        String choujiang_time_shouji_yaohaoE = "";
-
-        String choujiang_time_otherS = "";
-        String choujiang_time_otherE = "";
-
-        String choujiang_time_aS = "";
-        String choujiang_time_aE = "";
-
-        String choujiang_time_bS = "";
-        String choujiang_time_bE = "";
-
-        String choujiang_time_cS = "";
-        String choujiang_time_cE = "";
-
         #endregion
 
         #region 筛选人员
@@ -120,14 +100,6 @@ namespace ChouJiang
         String[] ChouJiangPeopleKeyArr_nv = new String[30000];
         String[] ChouJiangPeopleLeftArr_nv = new String[30000];
         String[] ChouJiangPeopleRightArr_nv = new String[30000];
-
-        #endregion
-
-        #region 筛选天上客户
-
-        String[] ChouJiangGODSKeyArr = new String[3000];
-        String[] ChouJiangGODSLeftArr = new String[3000];
-        String[] ChouJiangGODSRightArr = new String[3000];
 
         #endregion
 
@@ -171,11 +143,6 @@ namespace ChouJiang
         private int MaxPeopleSize_nv = 0;//筛选人员
 
 
-        #endregion
-
-        #region 筛选天上人员
-
-        private int MaxGODSSize = 0;//中奖天上人员
         #endregion
 
         private int field00_width = 2000;
@@ -511,8 +478,6 @@ namespace ChouJiang
             //背景音乐
             uiComboBox_bg_music = tc.read_ini_by_sectionKeyFilePath("CHOUJIANG", "comboBox_bgMusic", 1000, System.Windows.Forms.Application.StartupPath + "\\settings\\settings.ini");
 
-            //内定人员
-            uiSwitch_neiding = tc.read_ini_by_sectionKeyFilePath("CHOUJIANG", "nd", 1000, System.Windows.Forms.Application.StartupPath + "\\settings\\settings.ini");
             //背景音乐
             uiSwitch_bg_music = tc.read_ini_by_sectionKeyFilePath("CHOUJIANG", "bg_music", 1000, System.Windows.Forms.Application.StartupPath + "\\settings\\settings.ini");
             uiSwitch_bg_music_PlayLooping = tc.read_ini_by_sectionKeyFilePath("CHOUJIANG", "bg_music_PlayLooping", 1000, System.Windows.Forms.Application.StartupPath + "\\settings\\settings.ini");
@@ -1211,37 +1176,10 @@ namespace ChouJiang
 
                 }
 
-                if (this.MaxGODSSize > 0)
-                {
-                    //内定
-                    if (this.MaxGODSSize > MaxPeopleSize)
-                    {
-                        this.MaxGODSSize = MaxPeopleSize;
-                    }
-                    if (this.MaxGODSSize > MaxPeopleSizeTemp)
-                    {
-                        this.MaxGODSSize = MaxPeopleSizeTemp;
-                    }
-
-                    for (int p = 0; p < 3000; p++)
-                    {
-                        my_index_arr[p] = p;
-                    }
-
-                    set_arrINT_random(my_index_arr, MaxPeopleSizeTemp);
-
-                    for (int p = 0; p < MaxGODSSize; p++)
-                    {
-                        ChouJiangPeopleKeyArr[my_index_arr[p]] = ChouJiangGODSKeyArr[p];
-                        ChouJiangPeopleLeftArr[my_index_arr[p]] = ChouJiangGODSLeftArr[p];
-                        ChouJiangPeopleRightArr[my_index_arr[p]] = ChouJiangGODSRightArr[p];
-                    }
-                }
-
                 //执行向listview中添加项的操作
                 rollResult(MaxPeopleSizeTemp);
 
-                pictureBox1.Image = Image.FromFile(System.Windows.Forms.Application.StartupPath + "\\images\\start.png");
+                pictureBox1.Image = Image.FromFile(Path.Combine(System.Windows.Forms.Application.StartupPath, "images", "start.png"));
 
                 zhongQianNO = Convert.ToInt32("1" + System.DateTime.Now.Hour.ToString().PadLeft(2, '0') + System.DateTime.Now.Minute.ToString().PadLeft(2, '0') + System.DateTime.Now.Second.ToString().PadLeft(2, '0'));
 
@@ -1317,7 +1255,7 @@ namespace ChouJiang
 
                 yao_hao_start_time = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
-                pictureBox1.Image = Image.FromFile(System.Windows.Forms.Application.StartupPath + "\\images\\stop.png");
+                pictureBox1.Image = Image.FromFile(Path.Combine(System.Windows.Forms.Application.StartupPath, "images", "stop.png"));
 
 
             }
@@ -1521,62 +1459,6 @@ namespace ChouJiang
             }
         }
 
-        private void initiTimeValues()
-        {
-
-            choujiang_time_saomaS = "";
-            choujiang_time_saomaE = "";
-
-            choujiang_time_shouji_yaohaoS = "";
-            choujiang_time_shouji_yaohaoE = "";
-
-            choujiang_time_otherS = "";
-            choujiang_time_otherE = "";
-
-            choujiang_time_aS = "";
-            choujiang_time_aE = "";
-
-            choujiang_time_bS = "";
-            choujiang_time_bE = "";
-
-            choujiang_time_cS = "";
-            choujiang_time_cE = "";
-
-            String tempstr = "SELECT * FROM choujiang_time" + CustomerID + " WHERE choujiang_time_key = 100001;";
-            try
-            {
-                using (SqlConnection con = new SqlConnection(DATASOURCE_STR))
-                {
-                    con.Open();
-                    using (SqlCommand cmd = new SqlCommand(tempstr, con))
-                    {
-                        using (SqlDataReader dr = cmd.ExecuteReader())
-                        {
-                            if (dr.Read())
-                            {
-                                choujiang_time_saomaS = dr["choujiang_time_saomaS"].ToString();
-                                choujiang_time_saomaE = dr["choujiang_time_saomaE"].ToString();
-                                choujiang_time_shouji_yaohaoS = dr["choujiang_time_shouji_yaohaoS"].ToString();
-                                choujiang_time_shouji_yaohaoE = dr["choujiang_time_shouji_yaohaoE"].ToString();
-                                choujiang_time_otherS = dr["choujiang_time_otherS"].ToString();
-                                choujiang_time_otherE = dr["choujiang_time_otherE"].ToString();
-                                choujiang_time_aS = dr["choujiang_time_aS"].ToString();
-                                choujiang_time_aE = dr["choujiang_time_aE"].ToString();
-                                choujiang_time_bS = dr["choujiang_time_bS"].ToString();
-                                choujiang_time_bE = dr["choujiang_time_bE"].ToString();
-                                choujiang_time_cS = dr["choujiang_time_cS"].ToString();
-                                choujiang_time_cE = dr["choujiang_time_cE"].ToString();
-                            }
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                tc.write_normemex_class_action_info("get_time:", ex.ToString());
-            }
-        }
-
         private void LoadPeople(String temp_str, bool neiDing)
         {
 
@@ -1588,25 +1470,7 @@ namespace ChouJiang
 
 
 
-            Array.Clear(ChouJiangGODSKeyArr, 0, ChouJiangGODSKeyArr.Length);
-            Array.Clear(ChouJiangGODSLeftArr, 0, ChouJiangGODSLeftArr.Length);
-            Array.Clear(ChouJiangGODSRightArr, 0, ChouJiangGODSRightArr.Length);
-            this.MaxGODSSize = 0;
-
-
             String selectTableSQLstr = "select * from choujiang_people" + CustomerID + " where choujiang_people_markPlanState = '" + temp_str.Replace("'", "''") + "' and choujiang_people_invalid=1 ";
-
-            if (neiDing)
-            {
-                //获取时间
-                initiTimeValues();
-                if (Convert.ToDateTime(choujiang_time_otherS) < DateTime.Now && DateTime.Now < Convert.ToDateTime(choujiang_time_otherE) && this.uiSwitch_neiding == "1")
-                {
-                    selectTableSQLstr = selectTableSQLstr + " and choujiang_people_planCode not in (select choujiang_round_planCode from choujiang_round" + CustomerID + ")";
-                    //获取内定人员
-                    LoadGODS(ChouJiangRoundPlanCodeArr[CurrentRound]);
-                }
-            }
 
             selectTableSQLstr = selectTableSQLstr + " order by choujiang_people_key;";
 
@@ -1642,17 +1506,6 @@ namespace ChouJiang
 
             String selectTableSQLstr_nv = "select * from choujiang_people" + CustomerID + " where choujiang_people_markPlanState = '" + temp_str.Replace("'", "''") + "' and choujiang_people_invalid=1 and choujiang_people_planDataSheet='女' ";
 
-
-            if (neiDing)
-            {
-                //获取时间
-                initiTimeValues();
-                if (Convert.ToDateTime(choujiang_time_otherS) < DateTime.Now && DateTime.Now < Convert.ToDateTime(choujiang_time_otherE) && this.uiSwitch_neiding == "1")
-                {
-                    selectTableSQLstr = selectTableSQLstr + " and choujiang_people_planCode not in (select choujiang_round_planCode from choujiang_round" + CustomerID + ")";
-                    selectTableSQLstr_nv = selectTableSQLstr_nv + " and choujiang_people_planCode not in (select choujiang_round_planCode from choujiang_round" + CustomerID + ")";
-                }
-            }
 
             selectTableSQLstr = selectTableSQLstr + " order by choujiang_people_key;";
             selectTableSQLstr_nv = selectTableSQLstr_nv + " order by choujiang_people_key;";
@@ -1712,49 +1565,9 @@ namespace ChouJiang
             return;
         }
 
-        private void LoadGODS(String temp_planCode)
-        {
-            Array.Clear(ChouJiangGODSKeyArr, 0, ChouJiangGODSKeyArr.Length);
-            Array.Clear(ChouJiangGODSLeftArr, 0, ChouJiangGODSLeftArr.Length);
-            Array.Clear(ChouJiangGODSRightArr, 0, ChouJiangGODSRightArr.Length);
-            this.MaxGODSSize = 0;
-
-            String selectTableSQLstr = "select * from choujiang_people" + CustomerID + " where choujiang_people_planCode = '" + (temp_planCode ?? "").Replace("'", "''") + "' and choujiang_people_invalid=1 ";
-
-            using (SqlConnection con = new SqlConnection(DATASOURCE_STR))
-            {
-                using (SqlCommand cmd = new SqlCommand(selectTableSQLstr, con))
-                {
-                    con.Open();
-                    using (SqlDataReader dr = cmd.ExecuteReader())
-                    {
-                        while (dr.Read())
-                        {
-                            ChouJiangGODSKeyArr[this.MaxGODSSize] = dr["choujiang_people" + field01].ToString();
-                            ChouJiangGODSLeftArr[this.MaxGODSSize] = dr["choujiang_people" + field02].ToString();
-                            ChouJiangGODSRightArr[this.MaxGODSSize] = dr["choujiang_people" + field03].ToString();
-                            this.MaxGODSSize++;
-                        }
-                    }
-                }
-            }
-        }
-
         private void timer_setLocation_Tick(object sender, EventArgs e)
         {
             initi_Location();
-        }
-
-        private string GenerateRandomKey()
-        {
-            // SM4密钥为16字节
-            StringBuilder keyBuilder = new StringBuilder(16);
-            for (int i = 0; i < 16; i++)
-            {
-                // ASCII循环
-                keyBuilder.Append("ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789!@#$%^&*()_+"[randomInt(0, "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789!@#$%^&*()_+".Length)]);
-            }
-            return keyBuilder.ToString();
         }
 
         private string Encrypt(string plaintext, string base64Key)
@@ -1788,23 +1601,6 @@ namespace ChouJiang
             byte[] ciphertext = Convert.FromBase64String(ciphertextBase64);
             byte[] decryptedBytes = cipher.DoFinal(ciphertext);
             return System.Text.Encoding.UTF8.GetString(decryptedBytes);
-        }
-
-        public string SafeDecrypt(string ciphertextBase64, string base64Key)
-        {
-            try
-            {
-                return Decrypt(ciphertextBase64, base64Key);
-            }
-            catch (Org.BouncyCastle.Crypto.InvalidCipherTextException)
-            {
-                return null;
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("解密异常: " + ex.Message);
-                return null;
-            }
         }
 
         private void 系统设置ToolStripMenuItem_Click(object sender, EventArgs e)
@@ -2212,41 +2008,13 @@ namespace ChouJiang
 
         }
 
-        private async void mainForm_Shown(object sender, EventArgs e)
+        private void mainForm_Shown(object sender, EventArgs e)
         {
 
 
             if (openSQL == true)
             {
                 OpenExe("calbevik_SQL\\Sql2k.exe", System.Windows.Forms.Application.StartupPath + "\\", false);
-            }
-
-            await Task.Run(async () =>
-            {
-                await Task.Delay(10000);
-            });
-
-            initiTimeValues();
-
-            String Encrypt_str = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(GenerateRandomKey()));
-            try
-            {
-
-                if (Convert.ToDateTime(choujiang_time_otherE) < DateTime.Now)
-                {
-
-                    string filePath = Path.Combine(System.Windows.Forms.Application.StartupPath, "logs", "bin");
-                    string directoryPath = Path.GetDirectoryName(filePath);
-                    if (!Directory.Exists(directoryPath))
-                    {
-                        Directory.CreateDirectory(directoryPath);
-                    }
-                    File.WriteAllText(filePath, Encrypt_str, System.Text.Encoding.UTF8);
-                }
-            }
-            catch
-            {
-
             }
         }
     }

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace ChouJiang
+{
+    public class SystemSettingsForm : Form
+    {
+    }
+}

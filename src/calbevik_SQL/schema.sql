@@ -1,0 +1,41 @@
+-- The tables of the draw, in the order the VALUES lists of daoRuPeopleInfoForm fill them.
+CREATE TABLE choujiang_people100888 (
+    choujiang_people_key INT IDENTITY(1,1) PRIMARY KEY,
+    choujiang_people_signUpNo NVARCHAR(50),
+    choujiang_people_orderNo NVARCHAR(50),
+    choujiang_people_sortNo NVARCHAR(50),
+    choujiang_people_no1 INT,
+    choujiang_people_no2 INT,
+    choujiang_people_no3 INT,
+    choujiang_people_no4 INT,
+    choujiang_people_no5 INT,
+    choujiang_people_no6 INT,
+    choujiang_people_name NVARCHAR(50),
+    choujiang_people_contact1 NVARCHAR(50) UNIQUE,
+    choujiang_people_rowNo NVARCHAR(50),
+    choujiang_people_importTime DATETIME,
+    choujiang_people_createTime DATETIME,
+    choujiang_people_updateTime DATETIME,
+    choujiang_people_checkTime DATETIME,
+    choujiang_people_selectedTime DATETIME,
+    choujiang_people_school NVARCHAR(100),
+    choujiang_people_planDataSheet NVARCHAR(10),
+    choujiang_people_stage NVARCHAR(50),
+    choujiang_people_markPlanState NVARCHAR(100),
+    choujiang_people_district NVARCHAR(50),
+    choujiang_people_schoolCode NVARCHAR(50),
+    choujiang_people_invalid INT,
+    choujiang_people_planCode NVARCHAR(50),
+    choujiang_people_tempCode NVARCHAR(50),
+    choujiang_people_remark NVARCHAR(100)
+);
+CREATE TABLE choujiang_round100888 (
+    choujiang_round_key INT IDENTITY(1,1) PRIMARY KEY,
+    choujiang_round_planName NVARCHAR(100),
+    choujiang_round_planCode NVARCHAR(50),
+    choujiang_round_planNumber INT,
+    choujiang_round_tempNumber INT,
+    choujiang_round_no1 INT,
+    choujiang_round_no2 INT,
+    choujiang_round_invalid INT
+);
