@@ -35,7 +35,6 @@ namespace ChouJiang
 				this.dt.Columns[i].ColumnName = headers[i];
 			}
 			this.dataGridView1.DataSource = this.dt;
-			this.Text += " [共" + this.dt.Rows.Count.ToString() + "人中签]";
 		}
 
 		private void showResultForm_KeyDown(object sender, KeyEventArgs e)

@@ -66,6 +66,11 @@ namespace ChouJiang.Tests
             }
         }
 
+        public string Read(string key)
+        {
+            return new normemex_class().read_ini_by_sectionKeyFilePath("CHOUJIANG", key, 1000, Ini);
+        }
+
         public int Execute(string sql)
         {
             return new normemex_class().ExecuteDML(ConnectionString, sql);
