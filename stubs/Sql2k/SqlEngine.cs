@@ -12,60 +12,50 @@ namespace Sql2k
     [SqliteFunction(Name = "getdate", Arguments = 0, FuncType = FunctionType.Scalar)]
     public class GetDateFunction : SqliteFunction
     {
-        public override object Invoke(object[] args)
-        {
-            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-        }
+        public override object Invoke(object[] args) => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
     }
 
     class SqlEngine
     {
-        static readonly object registerGate = new object();
-        static bool registered;
         static readonly Regex TopRx = new Regex(@"\GSELECT(\s+(?:DISTINCT|ALL))?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", RegexOptions.IgnoreCase);
         static readonly Regex InsertRx = new Regex(@"^\s*INSERT\s+(?:INTO\s+)?(\[[^\]]+\]|""[^""]+""|\w+)\s*VALUES\s*\(", RegexOptions.IgnoreCase);
         static readonly Regex IdentityRx = new Regex(@"\bINT\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY", RegexOptions.IgnoreCase);
         static readonly Regex TranRx = new Regex(@"^\s*(BEGIN|COMMIT|ROLLBACK)\s+TRAN\s*$", RegexOptions.IgnoreCase);
         static readonly HashSet<string> StatementStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "BEGIN", "COMMIT", "ROLLBACK", "INSERT", "UPDATE", "DELETE" };
-        static readonly HashSet<string> NotBefore = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "ON", "OR", "OF", "DO", "FOR", "AFTER", "BEFORE", "INSTEAD" };
+        static readonly HashSet<string> NotAfter = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "ON", "OR", "OF", "DO", "FOR", "AFTER", "BEFORE", "INSTEAD" };
 
         readonly string path;
         readonly object gate = new object();
         readonly Dictionary<string, string> insertColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         SqliteConnection conn;
 
-        public SqlEngine(string path)
-        {
-            this.path = path;
-        }
+        static SqlEngine() => SqliteFunction.RegisterFunction(typeof(GetDateFunction));
+
+        public SqlEngine(string path) => this.path = path;
 
         public void Open()
         {
-            lock (registerGate)
-            {
-                if (!registered)
-                    SqliteFunction.RegisterFunction(typeof(GetDateFunction));
-                registered = true;
-            }
             bool fresh = !File.Exists(path);
             conn = new SqliteConnection("Data Source=" + path);
             conn.Open();
             string schema = Path.Combine(Path.GetDirectoryName(typeof(TdsServer).Assembly.Location), "schema.sql");
             if (fresh && File.Exists(schema))
-            {
-                using (var cmd = new SqliteCommand(IdentityRx.Replace(File.ReadAllText(schema), "INTEGER PRIMARY KEY AUTOINCREMENT"), conn))
-                    cmd.ExecuteNonQuery();
-            }
+                NonQuery(IdentityRx.Replace(File.ReadAllText(schema), "INTEGER PRIMARY KEY AUTOINCREMENT"));
         }
 
         public void Close()
         {
             lock (gate)
             {
-                if (conn != null)
-                    conn.Close();
+                conn?.Close();
                 conn = null;
             }
+        }
+
+        void NonQuery(string sql)
+        {
+            using (var cmd = new SqliteCommand(sql, conn))
+                cmd.ExecuteNonQuery();
         }
 
         public byte[] Run(string sql, List<KeyValuePair<string, object>> ps, bool rpc)
@@ -77,16 +67,7 @@ namespace Sql2k
                 foreach (string stmt in Split(sql))
                     Execute(stmt, ps, rpc ? (byte)0xFF : (byte)0xFD, w, ref inTx);
                 if (inTx)
-                {
-                    try
-                    {
-                        using (var cmd = new SqliteCommand("COMMIT", conn))
-                            cmd.ExecuteNonQuery();
-                    }
-                    catch
-                    {
-                    }
-                }
+                    try { NonQuery("COMMIT"); } catch { }
             }
             if (rpc)
             {
@@ -94,16 +75,14 @@ namespace Sql2k
                 w.Write(0);
                 w.Done(0xFE, 0, 0, 0);
             }
-            else if (w.HasDone)
-                w.ClearLastMore();
-            else
+            else if (!w.ClearLastMore())
                 w.Done(0xFD, 0, 0, 0);
             return w.ToArray();
         }
 
         void Execute(string stmt, List<KeyValuePair<string, object>> ps, byte doneToken, TokenWriter w, ref bool inTx)
         {
-            string kw = Regex.Match(stmt, @"^\s*(\w*)").Groups[1].Value.ToUpperInvariant();
+            string kw = Regex.Match(stmt, @"^\w*").Value.ToUpperInvariant();
             try
             {
                 if (kw == "CREATE" || kw == "DROP" || kw == "ALTER")
@@ -111,42 +90,31 @@ namespace Sql2k
                 string q = RewriteInsert(Translate(TranRx.Replace(stmt, "$1 TRANSACTION")));
                 using (var cmd = new SqliteCommand(q, conn))
                 {
-                    if (ps != null)
+                    foreach (var p in ps ?? new List<KeyValuePair<string, object>>())
                     {
-                        foreach (var p in ps)
-                        {
-                            if (Regex.IsMatch(q, Regex.Escape(p.Key) + @"(?![\w@#$])", RegexOptions.IgnoreCase))
-                                cmd.Parameters.Add(new SqliteParameter(p.Key, p.Value is DBNull ? null : p.Value));
-                        }
+                        if (Regex.IsMatch(q, Regex.Escape(p.Key) + @"(?![\w@#$])", RegexOptions.IgnoreCase))
+                            cmd.Parameters.Add(new SqliteParameter(p.Key, p.Value is DBNull ? null : p.Value));
                     }
                     using (var r = cmd.ExecuteReader())
                     {
                         if (r.FieldCount > 0)
                         {
-                            long rows = WriteRows(r, w);
-                            w.Done(doneToken, 0x11, 0xC1, rows);
+                            w.Done(doneToken, 0x11, 0xC1, WriteRows(r, w));
                             return;
                         }
                         r.Close();
+                        if (kw == "BEGIN" || kw == "COMMIT" || kw == "ROLLBACK" || kw == "END")
+                            inTx = kw == "BEGIN";
                         int curCmd = kw == "INSERT" ? 0xC3 : kw == "UPDATE" ? 0xC5 : kw == "DELETE" ? 0xC4 : 0;
-                        if (kw == "BEGIN")
-                            inTx = true;
-                        else if (kw == "COMMIT" || kw == "ROLLBACK" || kw == "END")
-                            inTx = false;
-                        if (curCmd != 0)
-                            w.Done(doneToken, 0x11, curCmd, Math.Max(0, r.RecordsAffected));
-                        else
-                            w.Done(doneToken, 0x01, 0, 0);
+                        w.Done(doneToken, curCmd != 0 ? 0x11 : 0x01, curCmd, curCmd != 0 ? Math.Max(0, r.RecordsAffected) : 0);
                     }
                 }
             }
             catch (Exception e)
             {
                 string msg = e.Message.Replace("\r\n", ": ").Replace("\n", ": ");
-                int number = msg.IndexOf("UNIQUE constraint", StringComparison.OrdinalIgnoreCase) >= 0 || msg.IndexOf("PRIMARY KEY", StringComparison.OrdinalIgnoreCase) >= 0 ? 2627
-                    : msg.IndexOf("no such table", StringComparison.OrdinalIgnoreCase) >= 0 ? 208
-                    : msg.IndexOf("syntax error", StringComparison.OrdinalIgnoreCase) >= 0 ? 102 : 50000;
-                w.Error(number, msg);
+                Func<string, bool> has = t => msg.IndexOf(t, StringComparison.OrdinalIgnoreCase) >= 0;
+                w.Error(has("UNIQUE constraint") || has("PRIMARY KEY") ? 2627 : has("no such table") ? 208 : has("syntax error") ? 102 : 50000, msg);
                 w.Done(doneToken, 0x03, 0, 0);
             }
         }
@@ -159,26 +127,17 @@ namespace Sql2k
             w.Write((ushort)n);
             for (int i = 0; i < n; i++)
             {
-                string type = r.GetDataTypeName(i) ?? "";
-                isInt[i] = type.Equals("INT", StringComparison.OrdinalIgnoreCase) || type.Equals("INTEGER", StringComparison.OrdinalIgnoreCase)
-                    || (type.Length == 0 && r.GetFieldType(i) == typeof(long));
+                string type = (r.GetDataTypeName(i) ?? "").ToUpperInvariant();
+                isInt[i] = type == "INT" || type == "INTEGER" || (type.Length == 0 && r.GetFieldType(i) == typeof(long));
                 w.Write(0);
                 w.Write((ushort)0x0001);
-                if (isInt[i])
-                {
-                    w.Write((byte)0x26);
-                    w.Write((byte)4);
-                }
-                else
-                {
-                    w.Write((byte)0xE7);
-                    w.Write((ushort)8000);
+                w.Write(isInt[i] ? new byte[] { 0x26, 4 } : new byte[] { 0xE7, 0x40, 0x1F });
+                if (!isInt[i])
                     w.Write(TokenWriter.Collation);
-                }
                 w.BVarChar(r.GetName(i) ?? "");
             }
             long rows = 0;
-            while (r.Read())
+            for (; r.Read(); rows++)
             {
                 w.Write((byte)0xD1);
                 for (int i = 0; i < n; i++)
@@ -186,14 +145,11 @@ namespace Sql2k
                     object v = Value(r, i);
                     if (isInt[i])
                     {
-                        int iv;
-                        if (v is DBNull || !TryInt(v, out iv))
-                            w.Write((byte)0);
-                        else
-                        {
-                            w.Write((byte)4);
-                            w.Write(iv);
-                        }
+                        int? iv = null;
+                        try { iv = v is DBNull ? (int?)null : Convert.ToInt32(v, CultureInfo.InvariantCulture); } catch { }
+                        w.Write((byte)(iv.HasValue ? 4 : 0));
+                        if (iv.HasValue)
+                            w.Write(iv.Value);
                     }
                     else if (v is DBNull)
                         w.Write((ushort)0xFFFF);
@@ -205,7 +161,6 @@ namespace Sql2k
                         w.Write(b);
                     }
                 }
-                rows++;
             }
             return rows;
         }
@@ -214,46 +169,15 @@ namespace Sql2k
         {
             if (r.IsDBNull(i))
                 return DBNull.Value;
-            try
-            {
-                return r.GetValue(i);
-            }
-            catch
-            {
-                try
-                {
-                    return r.GetString(i);
-                }
-                catch
-                {
-                    return DBNull.Value;
-                }
-            }
+            try { return r.GetValue(i); } catch { }
+            try { return r.GetString(i); } catch { return DBNull.Value; }
         }
 
-        static bool TryInt(object v, out int iv)
-        {
-            try
-            {
-                iv = Convert.ToInt32(v, CultureInfo.InvariantCulture);
-                return true;
-            }
-            catch
-            {
-                iv = 0;
-                return false;
-            }
-        }
-
-        static bool IsWord(char c)
-        {
-            return char.IsLetterOrDigit(c) || c == '_' || c == '@' || c == '#' || c == '$';
-        }
+        static bool IsWord(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '@' || c == '#' || c == '$';
 
         static int QuoteEnd(string s, int i)
         {
-            char end = s[i] == '[' ? ']' : s[i];
-            int j = s.IndexOf(end, i + 1);
+            int j = s.IndexOf(s[i] == '[' ? ']' : s[i], i + 1);
             return j < 0 ? s.Length - 1 : j;
         }
 
@@ -265,8 +189,7 @@ namespace Sql2k
             int depth = 0;
             for (int i = 0; i < sql.Length; i++)
             {
-                char c = sql[i];
-                char next = i + 1 < sql.Length ? sql[i + 1] : '\0';
+                char c = sql[i], next = i + 1 < sql.Length ? sql[i + 1] : '\0';
                 if (c == '\'' || c == '"' || c == '[')
                 {
                     int j = QuoteEnd(sql, i);
@@ -274,16 +197,10 @@ namespace Sql2k
                     i = j;
                     prevWord = "";
                 }
-                else if (c == '-' && next == '-')
+                else if ((c == '-' && next == '-') || (c == '/' && next == '*'))
                 {
-                    int j = sql.IndexOf('\n', i);
-                    i = j < 0 ? sql.Length : j;
-                    sb.Append(' ');
-                }
-                else if (c == '/' && next == '*')
-                {
-                    int j = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
-                    i = j < 0 ? sql.Length : j + 1;
+                    int j = c == '-' ? sql.IndexOf('\n', i) : sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
+                    i = j < 0 ? sql.Length : c == '-' ? j : j + 1;
                     sb.Append(' ');
                 }
                 else if (c == ';')
@@ -292,13 +209,13 @@ namespace Sql2k
                     depth = 0;
                     prevWord = "";
                 }
-                else if (IsWord(c) && (i == 0 || !IsWord(sql[i - 1])))
+                else if (IsWord(c))
                 {
                     int j = i;
                     while (j < sql.Length && IsWord(sql[j]))
                         j++;
                     string word = sql.Substring(i, j - i);
-                    if (depth == 0 && StatementStarts.Contains(word) && !NotBefore.Contains(prevWord) && sb.ToString().Trim().Length > 0)
+                    if (depth == 0 && StatementStarts.Contains(word) && !NotAfter.Contains(prevWord) && sb.ToString().Trim().Length > 0)
                         Add(list, sb);
                     sb.Append(word);
                     prevWord = word;
@@ -306,10 +223,7 @@ namespace Sql2k
                 }
                 else
                 {
-                    if (c == '(')
-                        depth++;
-                    else if (c == ')')
-                        depth--;
+                    depth += c == '(' ? 1 : c == ')' ? -1 : 0;
                     if (!char.IsWhiteSpace(c))
                         prevWord = "";
                     sb.Append(c);
@@ -336,39 +250,31 @@ namespace Sql2k
             {
                 char c = s[i];
                 bool wordStart = i == 0 || !IsWord(s[i - 1]);
+                Match m;
                 if (c == '\'' || c == '"' || c == '[')
                 {
                     int j = QuoteEnd(s, i);
                     sb.Append(s, i, j - i + 1);
                     i = j;
+                }
+                else if ((c == 'N' || c == 'n') && wordStart && i + 1 < s.Length && s[i + 1] == '\'')
                     continue;
-                }
-                if ((c == 'N' || c == 'n') && wordStart && i + 1 < s.Length && s[i + 1] == '\'')
-                    continue;
-                if ((c == 'S' || c == 's') && wordStart)
+                else if ((c == 'S' || c == 's') && wordStart && (m = TopRx.Match(s, i)).Success)
                 {
-                    var m = TopRx.Match(s, i);
-                    if (m.Success)
-                    {
-                        sb.Append("SELECT").Append(m.Groups[1].Value).Append(' ');
-                        pending.Add(new[] { depth, int.Parse(m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value) });
-                        i += m.Length - 1;
-                        continue;
-                    }
+                    sb.Append("SELECT").Append(m.Groups[1].Value).Append(' ');
+                    pending.Add(new[] { depth, int.Parse(m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value) });
+                    i += m.Length - 1;
                 }
-                if (c == '(')
-                    depth++;
-                else if (c == ')')
+                else
                 {
-                    CloseTop(sb, pending, depth);
-                    depth--;
+                    if (c == '(')
+                        depth++;
+                    else if (c == ')')
+                        CloseTop(sb, pending, depth--);
+                    sb.Append(c);
                 }
-                sb.Append(c);
             }
-            for (int d = depth; d >= 0; d--)
-                CloseTop(sb, pending, d);
-            for (int k = pending.Count - 1; k >= 0; k--)
-                sb.Append(" LIMIT ").Append(pending[k][1]);
+            CloseTop(sb, pending, int.MinValue);
             return sb.ToString();
         }
 
@@ -376,7 +282,7 @@ namespace Sql2k
         {
             for (int k = pending.Count - 1; k >= 0; k--)
             {
-                if (pending[k][0] != depth)
+                if (pending[k][0] != depth && depth != int.MinValue)
                     continue;
                 sb.Append(" LIMIT ").Append(pending[k][1]);
                 pending.RemoveAt(k);
@@ -388,8 +294,7 @@ namespace Sql2k
             var m = InsertRx.Match(q);
             if (!m.Success)
                 return q;
-            string table = m.Groups[1].Value.Trim('[', ']', '"');
-            string cols;
+            string table = m.Groups[1].Value.Trim('[', ']', '"'), cols;
             if (!insertColumns.TryGetValue(table, out cols))
             {
                 var names = new List<string>();
@@ -399,8 +304,7 @@ namespace Sql2k
                 {
                     while (r.Read())
                     {
-                        bool pk = Convert.ToInt64(r["pk"]) > 0 && string.Equals(Convert.ToString(r["type"]), "INTEGER", StringComparison.OrdinalIgnoreCase);
-                        if (pk)
+                        if (Convert.ToInt64(r["pk"]) > 0 && string.Equals(Convert.ToString(r["type"]), "INTEGER", StringComparison.OrdinalIgnoreCase))
                             identity = true;
                         else
                             names.Add("\"" + Convert.ToString(r["name"]) + "\"");
@@ -408,12 +312,9 @@ namespace Sql2k
                 }
                 if (names.Count == 0)
                     return q;
-                cols = identity ? string.Join(", ", names) : null;
-                insertColumns[table] = cols;
+                insertColumns[table] = cols = identity ? string.Join(", ", names) : null;
             }
-            if (cols == null)
-                return q;
-            return "INSERT INTO " + m.Groups[1].Value + " (" + cols + ") VALUES (" + q.Substring(m.Index + m.Length);
+            return cols == null ? q : "INSERT INTO " + m.Groups[1].Value + " (" + cols + ") VALUES (" + q.Substring(m.Index + m.Length);
         }
     }
 }
