@@ -21,25 +21,8 @@ namespace ChouJiang
 
 		public void LoadRounds()
 		{
-			this.dt = new DataTable();
-			try
-			{
-				using (SqlConnection con = new SqlConnection(this.DATASOURCE_STR))
-				using (SqlCommand cmd = new SqlCommand("SELECT choujiang_round_key, choujiang_round_planName, choujiang_round_planCode, choujiang_round_planNumber, choujiang_round_tempNumber, choujiang_round_no2, choujiang_round_no1 FROM choujiang_round" + this.CustomerID + " WHERE choujiang_round_invalid = @invalid ORDER BY choujiang_round_key", con))
-				{
-					cmd.Parameters.Add("@invalid", SqlDbType.Int).Value = 1;
-					new SqlDataAdapter(cmd).Fill(this.dt);
-				}
-			}
-			catch (Exception ex)
-			{
-				MessageBox.Show("读取轮次失败：" + ex.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-			}
 			string[] headers = new string[] { "编号", "轮次名称", "计划代码", "人数", "男生人数", "女生人数", "列表数" };
-			for (int i = 0; i < this.dt.Columns.Count && i < headers.Length; i++)
-			{
-				this.dt.Columns[i].ColumnName = headers[i];
-			}
+			this.dt = new normemex_class().get_dataTable(this.DATASOURCE_STR, "SELECT choujiang_round_key, choujiang_round_planName, choujiang_round_planCode, choujiang_round_planNumber, choujiang_round_tempNumber, choujiang_round_no2, choujiang_round_no1 FROM choujiang_round" + this.CustomerID + " WHERE choujiang_round_invalid = @invalid ORDER BY choujiang_round_key", headers, new SqlParameter("@invalid", SqlDbType.Int) { Value = 1 });
 			this.dataGridView1.DataSource = this.dt;
 		}
 

@@ -18,24 +18,8 @@ namespace ChouJiang
 			base.KeyPreview = true;
 			this.Text += GlobalVariables.SharedVariable_softwareVER;
 			CALBEVIK_JSON_SETTINGS settings = new CALBEVIK_JSON_SETTINGS().LOAD_SETTINGS_FROM_JSON(GlobalVariables.getSettingPath());
-			try
-			{
-				using (SqlConnection con = new SqlConnection(settings.SETTINGS_DATABASE))
-				using (SqlCommand cmd = new SqlCommand("SELECT choujiang_people_signUpNo, choujiang_people_name, choujiang_people_contact1, choujiang_people_planDataSheet, choujiang_people_school, choujiang_people_markPlanState, choujiang_people_no2, choujiang_people_selectedTime FROM choujiang_people" + this.CustomerID + " WHERE choujiang_people_invalid = @invalid ORDER BY choujiang_people_key", con))
-				{
-					cmd.Parameters.Add("@invalid", SqlDbType.Int).Value = 1;
-					new SqlDataAdapter(cmd).Fill(this.dt);
-				}
-			}
-			catch (Exception ex)
-			{
-				MessageBox.Show("读取数据失败：" + ex.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-			}
 			string[] headers = new string[] { "报名号", "姓名", "身份证号码", "性别", "学校名称", "抽签结果", "中签序号", "中签时间" };
-			for (int i = 0; i < this.dt.Columns.Count && i < headers.Length; i++)
-			{
-				this.dt.Columns[i].ColumnName = headers[i];
-			}
+			this.dt = new normemex_class().get_dataTable(settings.SETTINGS_DATABASE, "SELECT choujiang_people_signUpNo, choujiang_people_name, choujiang_people_contact1, choujiang_people_planDataSheet, choujiang_people_school, choujiang_people_markPlanState, choujiang_people_no2, choujiang_people_selectedTime FROM choujiang_people" + this.CustomerID + " WHERE choujiang_people_invalid = @invalid ORDER BY choujiang_people_key", headers, new SqlParameter("@invalid", SqlDbType.Int) { Value = 1 });
 			this.dataGridView1.DataSource = this.dt;
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
@@ -120,6 +121,30 @@ namespace ChouJiang
                     return cmd.ExecuteNonQuery();
                 }
             }
+        }
+
+        // 查询结果装入 DataTable，列名依次换成 headers；出错时提示并返回空表
+        public DataTable get_dataTable(string connectionString, string sql, string[] headers, params SqlParameter[] parameters)
+        {
+            DataTable dt = new DataTable();
+            try
+            {
+                using (SqlConnection con = new SqlConnection(connectionString))
+                using (SqlCommand cmd = new SqlCommand(sql, con))
+                {
+                    cmd.Parameters.AddRange(parameters);
+                    new SqlDataAdapter(cmd).Fill(dt);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("读取数据失败：" + ex.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            for (int i = 0; i < dt.Columns.Count && i < headers.Length; i++)
+            {
+                dt.Columns[i].ColumnName = headers[i];
+            }
+            return dt;
         }
 
         // 目录下符合任一通配符的文件名（不含路径）

@@ -15,25 +15,8 @@ namespace ChouJiang
 			base.KeyPreview = true;
 			this.Text += GlobalVariables.SharedVariable_softwareVER;
 			CALBEVIK_JSON_SETTINGS settings = new CALBEVIK_JSON_SETTINGS().LOAD_SETTINGS_FROM_JSON(GlobalVariables.getSettingPath());
-			try
-			{
-				using (SqlConnection con = new SqlConnection(settings.SETTINGS_DATABASE))
-				using (SqlCommand cmd = new SqlCommand("SELECT choujiang_people_markPlanState, choujiang_people_no2, choujiang_people_signUpNo, choujiang_people_name, choujiang_people_planDataSheet, choujiang_people_school FROM choujiang_people" + this.CustomerID + " WHERE choujiang_people_markPlanState <> @markPlanState AND choujiang_people_invalid = @invalid ORDER BY choujiang_people_markPlanState, choujiang_people_no2", con))
-				{
-					cmd.Parameters.Add("@markPlanState", SqlDbType.NVarChar, 100).Value = "谢谢参与";
-					cmd.Parameters.Add("@invalid", SqlDbType.Int).Value = 1;
-					new SqlDataAdapter(cmd).Fill(this.dt);
-				}
-			}
-			catch (Exception ex)
-			{
-				MessageBox.Show("读取中签数据失败：" + ex.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-			}
 			string[] headers = new string[] { "中签轮次", "中签序号", "报名号", "姓名", "性别", "学校名称" };
-			for (int i = 0; i < this.dt.Columns.Count && i < headers.Length; i++)
-			{
-				this.dt.Columns[i].ColumnName = headers[i];
-			}
+			this.dt = new normemex_class().get_dataTable(settings.SETTINGS_DATABASE, "SELECT choujiang_people_markPlanState, choujiang_people_no2, choujiang_people_signUpNo, choujiang_people_name, choujiang_people_planDataSheet, choujiang_people_school FROM choujiang_people" + this.CustomerID + " WHERE choujiang_people_markPlanState <> @markPlanState AND choujiang_people_invalid = @invalid ORDER BY choujiang_people_markPlanState, choujiang_people_no2", headers, new SqlParameter("@markPlanState", SqlDbType.NVarChar, 100) { Value = "谢谢参与" }, new SqlParameter("@invalid", SqlDbType.Int) { Value = 1 });
 			this.dataGridView1.DataSource = this.dt;
 		}
 
