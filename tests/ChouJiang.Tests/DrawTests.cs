@@ -34,8 +34,10 @@ namespace ChouJiang.Tests
         }
 
         [Fact]
-        public void ReadyLoadsTheRoundsAndThePool()
+        public void ReadyLoadsTheRoundsUpToOneOfNoPlacesAndThePool()
         {
+            program.Round("第三轮", 0, 0, 0, 1);
+            program.WriteIni("NeedRound", "3");
             mainForm form = Ready();
             Assert.Equal("0000/0002", Private.Get<Label>(form, "label_YeMa").Text);
             Assert.Equal(8, Private.Get<int>(form, "MaxPeopleSize"));

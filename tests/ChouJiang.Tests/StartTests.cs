@@ -66,7 +66,7 @@ namespace ChouJiang.Tests
         }
 
         [Fact]
-        public void KeysSwitchTheWindowModesAndReloadTheSettings()
+        public void KeysSwitchTheWindowModesPicturesAndMusicAndReloadTheSettings()
         {
             mainForm form = new mainForm();
             Dialogs.Answer(() => form.Show());
@@ -74,6 +74,14 @@ namespace ChouJiang.Tests
             Assert.Equal(FormBorderStyle.Sizable, form.FormBorderStyle);
             Private.Call(form, "mainForm_KeyDown", form, new KeyEventArgs(Keys.A));
             Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
+            PictureBox background = Private.Get<PictureBox>(form, "pictureBox_main");
+            System.Drawing.Image before = background.Image;
+            Private.Call(form, "mainForm_KeyDown", form, new KeyEventArgs(Keys.PageDown));
+            Assert.NotSame(before, background.Image);
+            Private.Call(form, "mainForm_KeyDown", form, new KeyEventArgs(Keys.M));
+            Assert.False(Private.Get<bool>(form, "bg_music_one_time"));
+            Private.Call(form, "mainForm_KeyDown", form, new KeyEventArgs(Keys.M));
+            Assert.True(Private.Get<bool>(form, "bg_music_one_time"));
             program.WriteIni("textBox_theme", "第二届摇号");
             Private.Call(form, "mainForm_KeyDown", form, new KeyEventArgs(Keys.U));
             Assert.Equal("第二届摇号", Private.Get<Label>(form, "label_titleCenterMiddle").Text);
