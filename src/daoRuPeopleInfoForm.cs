@@ -274,6 +274,7 @@ namespace ChouJiang
 				this.defaultfilePath = folderBrowserDialog.SelectedPath;
 			}
 			this.textBox_path.Text = this.defaultfilePath;
+			this.pathFiles.Clear();
 			this.find_director_files(this.textBox_path.Text, this.pathFiles, false);
 			string keyFilePath = "";
 			string studentFilePath = "";
@@ -542,17 +543,20 @@ namespace ChouJiang
 						}
 					}
 					string cmdText = "BEGIN TRANSACTION; " + batchSql + " COMMIT TRANSACTION;";
+					int insertedCount = 0;
 					try
 					{
 						using (SqlCommand sqlCommand = new SqlCommand(cmdText, this.conn))
 						{
+							sqlCommand.StatementCompleted += (s, args) => insertedCount += args.RecordCount;
 							sqlCommand.ExecuteNonQuery();
 							successCount += batchEnd - batchStart;
 						}
 					}
 					catch (Exception ex)
 					{
-						failCount += batchEnd - batchStart;
+						successCount += insertedCount;
+						failCount += batchEnd - batchStart - insertedCount;
 						string errorText = ex.ToString();
 						if (errorText.Length > 200)
 						{
@@ -571,6 +575,7 @@ namespace ChouJiang
 				MessageBox.Show(message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				return;
 			}
+			this.conn.Close();
 			MessageBox.Show("当前没有数据！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 		}
 

@@ -1616,26 +1616,31 @@ namespace ChouJiang
             if (this.Controls.Contains(listView1))
             {
                 this.Controls.Remove(listView1);
+                listView1.Dispose();
                 listView1 = null;
             }
             if (this.Controls.Contains(listView2))
             {
                 this.Controls.Remove(listView2);
+                listView2.Dispose();
                 listView2 = null;
             }
             if (this.Controls.Contains(listView3))
             {
                 this.Controls.Remove(listView3);
+                listView3.Dispose();
                 listView3 = null;
             }
             if (this.Controls.Contains(listView4))
             {
                 this.Controls.Remove(listView4);
+                listView4.Dispose();
                 listView4 = null;
             }
             if (this.Controls.Contains(listView5))
             {
                 this.Controls.Remove(listView5);
+                listView5.Dispose();
                 listView5 = null;
             }
         }
@@ -1691,6 +1696,7 @@ namespace ChouJiang
 
             CenterListView();
 
+            this.Resize -= MainForm_Resize;
             this.Resize += MainForm_Resize;
         }
 

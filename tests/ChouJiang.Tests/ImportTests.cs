@@ -79,7 +79,7 @@ namespace ChouJiang.Tests
             WriteFiles("type==6|B001|张三|610102200901010011|男|", "type==6|B003|王五|610102200901010033|男|");
             Open();
             seen = Dialogs.Answer(() => Private.Click(form, "button_save_Click"));
-            Assert.Contains("有【2】条数据未导入，可能是身份证号码重复或其它原因！", seen.Last());
+            Assert.Equal("总共【2】条数据，已经成功导入【1】条数据。有【1】条数据未导入，可能是身份证号码重复或其它原因！", seen.Last());
             Assert.Equal(3, program.Query("select * from choujiang_people100888").Count);
         }
 
