@@ -292,7 +292,6 @@ namespace ChouJiang
 			if (keyFilePath != "" && studentFilePath != "")
 			{
 				string keyText = File.ReadAllText(keyFilePath, Encoding.UTF8);
-				new StringBuilder();
 				try
 				{
 					using (StreamReader streamReader = new StreamReader(studentFilePath, Encoding.UTF8))
@@ -421,7 +420,6 @@ namespace ChouJiang
 
 		private void ParseAndDisplayData(string data)
 		{
-			new List<string>();
 			string[] segments = data.Split(new string[]
 				{
 					"type=="
