@@ -1154,7 +1154,7 @@ namespace ChouJiang
                         }
                     }
 
-                    for (int p = 0; p < 3000; p++)
+                    for (int p = 0; p < my_index_arr.Length; p++)
                     {
                         my_index_arr[p] = p;
                     }
@@ -1310,98 +1310,98 @@ namespace ChouJiang
             {
                 if (listView1 != null)
                 {
-                    AddOneHundredItemsToListView(listView1, 0, portions[0]);
+                    AddFifteenItemsToListView(listView1, 0, portions[0]);
                 }
             }
             else if (num_of_column == 2)
             {
                 if (listView1 != null)
                 {
-                    AddOneHundredItemsToListView(listView1, 0, portions[0]);
+                    AddFifteenItemsToListView(listView1, 0, portions[0]);
                 }
                 if (listView2 != null)
                 {
-                    AddOneHundredItemsToListView(listView2, portions[0], portions[0] + portions[1]);
+                    AddFifteenItemsToListView(listView2, portions[0], portions[0] + portions[1]);
                 }
             }
             else if (num_of_column == 3)
             {
                 if (listView1 != null)
                 {
-                    AddOneHundredItemsToListView(listView1, 0, portions[0]);
+                    AddFifteenItemsToListView(listView1, 0, portions[0]);
                 }
                 if (listView2 != null)
                 {
-                    AddOneHundredItemsToListView(listView2, portions[0], portions[0] + portions[1]);
+                    AddFifteenItemsToListView(listView2, portions[0], portions[0] + portions[1]);
                 }
                 if (listView3 != null)
                 {
-                    AddOneHundredItemsToListView(listView3, portions[0] + portions[1], portions[0] + portions[1] + portions[2]);
+                    AddFifteenItemsToListView(listView3, portions[0] + portions[1], portions[0] + portions[1] + portions[2]);
                 }
             }
             else if (num_of_column == 4)
             {
                 if (listView1 != null)
                 {
-                    AddOneHundredItemsToListView(listView1, 0, portions[0]);
+                    AddFifteenItemsToListView(listView1, 0, portions[0]);
                 }
                 if (listView2 != null)
                 {
-                    AddOneHundredItemsToListView(listView2, portions[0], portions[0] + portions[1]);
+                    AddFifteenItemsToListView(listView2, portions[0], portions[0] + portions[1]);
                 }
                 if (listView3 != null)
                 {
-                    AddOneHundredItemsToListView(listView3, portions[0] + portions[1], portions[0] + portions[1] + portions[2]);
+                    AddFifteenItemsToListView(listView3, portions[0] + portions[1], portions[0] + portions[1] + portions[2]);
                 }
                 if (listView4 != null)
                 {
-                    AddOneHundredItemsToListView(listView4, portions[0] + portions[1] + portions[2], portions[0] + portions[1] + portions[2] + portions[3]);
+                    AddFifteenItemsToListView(listView4, portions[0] + portions[1] + portions[2], portions[0] + portions[1] + portions[2] + portions[3]);
                 }
             }
             else if (num_of_column == 5)
             {
                 if (listView1 != null)
                 {
-                    AddOneHundredItemsToListView(listView1, 0, portions[0]);
+                    AddFifteenItemsToListView(listView1, 0, portions[0]);
                 }
                 if (listView2 != null)
                 {
-                    AddOneHundredItemsToListView(listView2, portions[0], portions[0] + portions[1]);
+                    AddFifteenItemsToListView(listView2, portions[0], portions[0] + portions[1]);
                 }
                 if (listView3 != null)
                 {
-                    AddOneHundredItemsToListView(listView3, portions[0] + portions[1], portions[0] + portions[1] + portions[2]);
+                    AddFifteenItemsToListView(listView3, portions[0] + portions[1], portions[0] + portions[1] + portions[2]);
                 }
                 if (listView4 != null)
                 {
-                    AddOneHundredItemsToListView(listView4, portions[0] + portions[1] + portions[2], portions[0] + portions[1] + portions[2] + portions[3]);
+                    AddFifteenItemsToListView(listView4, portions[0] + portions[1] + portions[2], portions[0] + portions[1] + portions[2] + portions[3]);
                 }
                 if (listView5 != null)
                 {
-                    AddOneHundredItemsToListView(listView5, portions[0] + portions[1] + portions[2] + portions[3], portions[0] + portions[1] + portions[2] + portions[3] + portions[4]);
+                    AddFifteenItemsToListView(listView5, portions[0] + portions[1] + portions[2] + portions[3], portions[0] + portions[1] + portions[2] + portions[3] + portions[4]);
                 }
             }
             else
             {
                 if (listView1 != null)
                 {
-                    AddOneHundredItemsToListView(listView1, 0, portions[0]);
+                    AddFifteenItemsToListView(listView1, 0, portions[0]);
                 }
                 if (listView2 != null)
                 {
-                    AddOneHundredItemsToListView(listView2, portions[0], portions[0] + portions[1]);
+                    AddFifteenItemsToListView(listView2, portions[0], portions[0] + portions[1]);
                 }
                 if (listView3 != null)
                 {
-                    AddOneHundredItemsToListView(listView3, portions[0] + portions[1], portions[0] + portions[1] + portions[2]);
+                    AddFifteenItemsToListView(listView3, portions[0] + portions[1], portions[0] + portions[1] + portions[2]);
                 }
                 if (listView4 != null)
                 {
-                    AddOneHundredItemsToListView(listView4, portions[0] + portions[1] + portions[2], portions[0] + portions[1] + portions[2] + portions[3]);
+                    AddFifteenItemsToListView(listView4, portions[0] + portions[1] + portions[2], portions[0] + portions[1] + portions[2] + portions[3]);
                 }
                 if (listView5 != null)
                 {
-                    AddOneHundredItemsToListView(listView5, portions[0] + portions[1] + portions[2] + portions[3], portions[0] + portions[1] + portions[2] + portions[3] + portions[4]);
+                    AddFifteenItemsToListView(listView5, portions[0] + portions[1] + portions[2] + portions[3], portions[0] + portions[1] + portions[2] + portions[3] + portions[4]);
                 }
             }
 
@@ -1416,7 +1416,7 @@ namespace ChouJiang
 
 
         // 将前15项添加到ListView中  
-        private void AddOneHundredItemsToListView(ListView listView, int start, int end)
+        private void AddFifteenItemsToListView(ListView listView, int start, int end)
         {
             if (listView.Items.Count == 0)
             {
